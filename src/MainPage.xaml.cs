@@ -180,10 +180,10 @@ namespace QuateVio
                         mediaElement.Aspect = Aspect.Fill;
                         BtnMaxMin.Source = "minimize.png";
                     }
-                    // Reset only in landscape, so a pinch made in portrait carries over into the
-                    // next landscape pinch.
-                    currentScale = 1;
                 }                
+                // Reset after every pinch, so a pinch made in portrait does not carry over into
+                // the next landscape pinch.
+                currentScale = 1;
             }
         }
 

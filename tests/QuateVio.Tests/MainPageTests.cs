@@ -141,6 +141,17 @@ public class MainPageTests : PhoneTest
     }
 
     [Fact]
+    public void PinchFillsOrFitsInLandscapeAndAPortraitPinchDoesNotCarryOver()
+    {
+        Run("rotate", "pinch 1.5");
+        Assert.Contains("Aspect Fill,", Look("mediaElement"));
+        Run("pinch 0.5");
+        Assert.Contains("Aspect AspectFit,", Look("mediaElement"));
+        Run("rotate", "pinch 1.5", "rotate", "pinch 0.8");
+        Assert.Contains("Aspect AspectFit,", Look("mediaElement"));
+    }
+
+    [Fact]
     public void LogosCarouselStepsAndWraps()
     {
         ((CarouselView)Phone.Find("CVLogos")!).Position = 2;
