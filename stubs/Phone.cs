@@ -41,6 +41,9 @@ namespace QuateVio
         /// <summary>A new phone: portrait, online over WiFi, with a mail app, nothing saved.</summary>
         public static void Start()
         {
+            // The app's delays, timers and animations run on the thread pool while callers of Run
+            // block in their waits: keep threads to spare so that none of them is held up.
+            ThreadPool.SetMinThreads(16, 16);
             saved.Clear();
             landscape = offline = noMail = closed = false;
             Lines.Clear();
