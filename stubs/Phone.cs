@@ -46,7 +46,10 @@ namespace QuateVio
             ThreadPool.SetMinThreads(16, 16);
             saved.Clear();
             landscape = offline = noMail = closed = false;
-            Lines.Clear();
+            lock (Lines)
+            {
+                Lines.Clear();
+            }
             Launch();
         }
 
