@@ -64,13 +64,19 @@ namespace QuateVio
 
             // Any navigation other than about:blank or the start page is treated as the stream
             // address; the page itself is only a way to discover it, and the address is kept for
-            // MediaElementPlay rather than played here.
+            // MediaElementPlay, which is started here only if it already ran without one.
             if (url != null && !(url is "about:blank" || url == QuateVioLiveStreamSourceLink)) // Checks if the URL is different from "about:blank" or the QuateVio live stream source link, indicating an attempt to stream a video
             {
                 MediaPlayerSource = url; // Set the media player's source to the URL of the video to be played
                 // Clearing the source stops the web view from loading the stream itself, so only
                 // the media element plays it.
                 wvPlayer.Source = null; // Clear the WebView source to prevent it from navigating to the video URL
+                // An address that arrives after the progress bar has finished, e.g. on a slow
+                // network, starts the player that was given an empty one.
+                if (!progressBar.IsVisible && mediaElement.CurrentState is MediaElementState.None or MediaElementState.Failed)
+                {
+                    MediaElementPlay();
+                }
             }
         }
 
@@ -251,7 +257,8 @@ namespace QuateVio
 			progressBar.IsVisible = true;
 			// The three-second progress animation runs before the source is set, which gives the
 			// web view time to report the stream address to MediaPlayerSource; if it has not
-			// arrived yet, the player is given an empty address.
+			// arrived yet, the player is given an empty address and WvPlayer_Navigated starts it
+			// again once the address arrives.
 			await progressBar.ProgressTo(1f, 3000, Easing.Linear);
 
 			try 

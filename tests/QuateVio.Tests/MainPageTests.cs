@@ -22,6 +22,15 @@ public class MainPageTests : PhoneTest
     }
 
     [Fact]
+    public void StreamAddressArrivingAfterTheProgressBarStillPlays()
+    {
+        Run("wait 3.5", "web " + Stream);
+        Assert.Contains("IsVisible True", Look("progressBar"));
+        Run("wait 3.5");
+        Assert.Contains($"Source {Stream}, IsVisible True, Aspect AspectFit, CurrentState Playing,", Look("mediaElement"));
+    }
+
+    [Fact]
     public void OfflineStartShowsTheNotConnectedSnackbarWhoseActionBringsTheButtonsBack()
     {
         Run("offline", "web " + Stream, "wait 3.5");
@@ -91,7 +100,7 @@ public class MainPageTests : PhoneTest
     {
         Run("offline");
         Assert.Equal("toast: የኢንተርኔት ግንኙነት ተቋርጧል", Shown().Last());
-        Run("wait 3.5", "web " + Stream, "online");
+        Run("web " + Stream, "wait 3.5", "online");
         Assert.Equal("toast: WiFi connection", Shown().Last());
         Run("wait 7");
         Assert.Contains("CurrentState Playing,", Look("mediaElement"));
