@@ -457,14 +457,14 @@ namespace QuateVio
 
         private void BtnSupport_Pressed(object sender, EventArgs e) // Button color change when pressed
         {
-            ((Button)sender).BackgroundColor = Color.FromRgb(255, 215, 0);
+            ((Button)sender).BackgroundColor = Colors.Gold;
         }
 
         private async void BtnSupport_Released(object sender, EventArgs e) // Button color change when relased
         {
             // The short delay keeps the pressed color visible briefly after a quick tap.
             await Task.Delay(50); //Color changed then released should be 0.05 seconds
-            ((Button)sender).BackgroundColor = Color.FromArgb("#00000000");
+            ((Button)sender).BackgroundColor = Colors.Transparent;
         }
 
         private void ImageButton_Pressed(object sender, EventArgs e)
@@ -472,18 +472,18 @@ namespace QuateVio
             // The settings button uses a black pressed color; all other image buttons use gold.
             if((ImageButton)sender == BtnSettings)
             {
-                ((ImageButton)sender).BackgroundColor = Color.FromRgb(0, 0, 0);
+                ((ImageButton)sender).BackgroundColor = Colors.Black;
             }
             else
             {
-                ((ImageButton)sender).BackgroundColor = Color.FromRgb(255, 215, 0);
+                ((ImageButton)sender).BackgroundColor = Colors.Gold;
             }
         }
 
         private async void ImageButton_Realesed(object sender, EventArgs e)
         {
             await Task.Delay(50);
-            ((ImageButton)sender).BackgroundColor = Color.FromArgb("#00000000");
+            ((ImageButton)sender).BackgroundColor = Colors.Transparent;
         }
         private async void OpenWebLink(string link) // Open web page with default browser
         {
