@@ -470,7 +470,7 @@ namespace QuateVio
         private void ImageButton_Pressed(object sender, EventArgs e)
         {
             // The settings button uses a black pressed color; all other image buttons use gold.
-            if((ImageButton)sender == BtnSettings)
+            if(sender == BtnSettings)
             {
                 ((ImageButton)sender).BackgroundColor = Colors.Black;
             }
