@@ -183,13 +183,12 @@ namespace QuateVio
 
         private void BtnContactByEmail_Clicked(object sender, EventArgs e)
         {
-            var email = string.Empty;
             var emailSubject = string.Empty;
+            var emailBody = string.Empty;
             var emailTo = BtnContactByEmail.ClassId;
 
-            // Arguments are passed by position: email goes in as the subject and emailSubject as
-            // the body, both empty, so the draft opens with only the recipient filled in.
-            SendEmail(email, emailSubject, emailTo);
+            // The subject and body are empty, so the draft opens with only the recipient filled in.
+            SendEmail(emailSubject, emailBody, emailTo);
         }
 
         private async void SendEmail(string emailSubject, string emailBody, string emailTo)
@@ -199,11 +198,9 @@ namespace QuateVio
                 if (Email.Default.IsComposeSupported)
                 {
 
-                    string subject = emailSubject;
-                    string body = emailBody;
                     string[] recipients = new[] { emailTo };
 
-                    await Email.Default.ComposeAsync(subject, body, recipients);
+                    await Email.Default.ComposeAsync(emailSubject, emailBody, recipients);
                 }
                 else
                 {
