@@ -30,7 +30,7 @@ namespace QuateVio
             Timer.Interval = TimeSpan.FromSeconds(7);
             Timer.Tick += OnTimerTick;
 
-            DOS = new DeviceOrientationService(); // setting orientation of the eviceec
+            DOS = new DeviceOrientationService(); // setting orientation of the device
             DeviceDisplay.Current.MainDisplayInfoChanged += Current_MainDisplayInfoChanged; // When the orientation is changed
             Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged; // if the connectivity is changed
             // Loading this page is what reveals the stream address through WvPlayer_Navigated.
