@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Android.Runtime;
 using Microsoft.Maui.Devices;
 
 namespace QuateVio
@@ -15,7 +16,7 @@ namespace QuateVio
 		{
 			var appContext = Android.App.Application.Context;
 			var windowService = appContext.GetSystemService(Android.Content.Context.WindowService);
-			var windowManager = Android.Runtime.Extensions.JavaCast<Android.Views.IWindowManager>(windowService);
+			var windowManager = windowService.JavaCast<Android.Views.IWindowManager>();
 			var deviceOrientation = windowManager.DefaultDisplay.Rotation;
 
 			// Rotation is relative to the display's natural orientation, so 90 or 270 means
