@@ -27,10 +27,10 @@ namespace QuateVio
 
         public void GetPreferences()
         {
-            // The default of 1 is cast to AppTheme, so a first launch starts with that enum value;
-            // the stored int must stay in step with the AppTheme enum numbering.
-            int AppTheme = Preferences.Get("DarkMode", 1);
-            Application.Current.UserAppTheme = (AppTheme)AppTheme;
+            // A first launch starts in Light; the stored int must stay in step with the AppTheme
+            // enum numbering.
+            int Theme = Preferences.Get("DarkMode", (int)AppTheme.Light);
+            Application.Current.UserAppTheme = (AppTheme)Theme;
 
             bool KeepScreenOn = Preferences.Get("KeepScreenOn", true);
             DeviceDisplay.Current.KeepScreenOn = KeepScreenOn;
